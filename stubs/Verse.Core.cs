@@ -219,7 +219,7 @@ namespace Verse
         }
     }
 
-    public class Game
+    public class Game : IExposable
     {
         public List<GameComponent> components = new List<GameComponent>();
         public TickManager tickManager = new TickManager();
@@ -227,6 +227,18 @@ namespace Verse
         public Map CurrentMap;
         public List<Faction> factions = new List<Faction>();
         public T GetComponent<T>() where T : GameComponent => components.OfType<T>().FirstOrDefault();
+
+        public void ExposeData()
+        {
+            Scribe_Values.Look(ref tickManager.TicksGame, "ticksGame");
+            foreach (GameComponent comp in components)
+            {
+                GameComponent c = comp;
+                Scribe_Deep.Look(ref c, comp.GetType().Name);
+            }
+            Scribe_Deep.Look(ref World, "world");
+            Scribe_Deep.Look(ref CurrentMap, "map");
+        }
     }
 
     public static class Current
