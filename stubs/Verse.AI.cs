@@ -193,6 +193,7 @@ namespace Verse.AI
             driver.job = newJob;
             curJob = newJob;
             curDriver = driver;
+            Log.Add($"Job: {pawn.LabelShort} starts {newJob.def.defName}");
             jobStartTick = Find.TickManager?.TicksGame ?? 0;
             if (!driver.TryMakePreToilReservations(false))
             {

@@ -21,6 +21,13 @@ namespace Verse
 
         private static IEnumerable<Type> AllTypes => assemblies.SelectMany(a => a.GetTypes());
 
+        /// <summary>The nearest folder at or above dir that holds About/About.xml: the mod folder.</summary>
+        public static string FindModRoot(string dir)
+        {
+            while (!File.Exists(Path.Combine(dir, "About", "About.xml"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
         /// <summary>Loads the mod folder; settings files live in configFolder.</summary>
         public static void LoadMod(string modRoot, string configFolder)
         {
@@ -28,9 +35,10 @@ namespace Verse
             Directory.CreateDirectory(configFolder);
             foreach (string dll in Directory.GetFiles(Path.Combine(modRoot, "Assemblies"), "*.dll"))
             {
-                string name = AssemblyName.GetAssemblyName(dll).Name;
-                Assembly asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name)
-                    ?? Assembly.LoadFrom(dll);
+                // A program that references the mod already has it: use that copy, not a second one.
+                Assembly asm;
+                try { asm = Assembly.Load(AssemblyName.GetAssemblyName(dll)); }
+                catch (FileNotFoundException) { asm = Assembly.LoadFrom(dll); }
                 if (!assemblies.Contains(asm)) assemblies.Add(asm);
             }
             foreach (string file in Directory.GetFiles(Path.Combine(modRoot, "Defs"), "*.xml", SearchOption.AllDirectories))
