@@ -83,6 +83,9 @@ namespace StealMod.Core
             if (takenThing == null)
                 return;
 
+            // The target can't be robbed again until its cooldown has run out.
+            Data.WorldComp_StealCooldown.Instance?.RecordSteal(target);
+
             // 步骤2：将物品转移到小偷身上
             if (thief.inventory != null)
             {

@@ -9,6 +9,7 @@
 using HarmonyLib;
 using RimWorld;
 using StealMod.Core;
+using StealMod.Data;
 using Verse;
 using Verse.AI;
 using System.Collections.Generic;
@@ -134,6 +135,14 @@ namespace StealMod.Patches
 
         private static void AddStealOption(List<FloatMenuOption> result, Pawn thief, Pawn target)
         {
+            // A target still on its theft cooldown gets a disabled entry with the hours left.
+            WorldComp_StealCooldown cooldown = WorldComp_StealCooldown.Instance;
+            if (cooldown != null && !cooldown.CanSteal(target))
+            {
+                result.Add(new FloatMenuOption(StealLang.FloatMenuStealCooldown(target.LabelShortCap, cooldown.GetRemainingHours(target)), null));
+                return;
+            }
+
             string label = StealLang.FloatMenuSteal(target.LabelShortCap);
 
             System.Action action = () =>
