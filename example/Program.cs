@@ -34,7 +34,7 @@ while (Find.WindowStack.Windows.Count == 0) GameHost.Tick(1);
 Find.WindowStack.DrawFrame();
 Console.WriteLine($"== {Find.WindowStack.Windows[0].GetType().Name} draws:");
 foreach (string text in Find.WindowStack.Drawn) Console.WriteLine("  | " + text);
-Find.WindowStack.Click(Find.WindowStack.Drawn.First(t => t == "Steal"));
+Find.WindowStack.Click("Steal");
 
 for (int quiet = 0; quiet < 1500; quiet++)
 {

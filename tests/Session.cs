@@ -93,7 +93,7 @@ namespace StealMod.Tests
             }
         }
 
-        /// <summary>Opens the item window, steals the first item with this d20 and returns the window's verdict.</summary>
+        /// <summary>Opens the item window and steals the first item with this d20.</summary>
         public static void StealWithRoll(Pawn thief, Pawn target, int roll)
         {
             OpenItemWindow(thief, target);
