@@ -149,6 +149,21 @@ namespace Verse
 
         public static void Look<K, V>(ref Dictionary<K, V> dict, string label, LookMode keyLookMode, LookMode valueLookMode)
         {
+            List<K> keys = null;
+            List<V> values = null;
+            Look(ref dict, label, keyLookMode, valueLookMode, ref keys, ref values, false);
+        }
+
+        /// <summary>As in the game, keys or values saved by reference load only through working lists.</summary>
+        public static void Look<K, V>(ref Dictionary<K, V> dict, string label, LookMode keyLookMode, LookMode valueLookMode,
+            ref List<K> keysWorkingList, ref List<V> valuesWorkingList)
+        {
+            Look(ref dict, label, keyLookMode, valueLookMode, ref keysWorkingList, ref valuesWorkingList, true);
+        }
+
+        private static void Look<K, V>(ref Dictionary<K, V> dict, string label, LookMode keyLookMode, LookMode valueLookMode,
+            ref List<K> keysWorkingList, ref List<V> valuesWorkingList, bool hasWorkingLists)
+        {
             if (Scribe.mode == LoadSaveMode.Saving && dict != null)
             {
                 XElement el = new XElement(label);
@@ -165,11 +180,21 @@ namespace Verse
             {
                 XElement el = Scribe.node.Element(label);
                 dict = el == null ? null : new Dictionary<K, V>();
+                if (!hasWorkingLists && (keyLookMode == LookMode.Reference || valueLookMode == LookMode.Reference))
+                {
+                    Log.Error($"Cannot load dictionary {label} with references without working lists.");
+                    return;
+                }
+                keysWorkingList = new List<K>();
+                valuesWorkingList = new List<V>();
                 foreach (XElement li in el?.Elements("li") ?? Enumerable.Empty<XElement>())
                 {
                     object key = Scribe.ReadItem(li.Element("key"), typeof(K), keyLookMode);
                     object value = Scribe.ReadItem(li.Element("value"), typeof(V), valueLookMode);
-                    if (key != null && value != null) dict[(K)key] = (V)value;
+                    if (key == null || value == null) continue;
+                    keysWorkingList.Add((K)key);
+                    valuesWorkingList.Add((V)value);
+                    dict[(K)key] = (V)value;
                 }
             }
         }

@@ -53,6 +53,8 @@ namespace StealMod.Components
 
         // 动物主人绑定（非人类目标：target -> owner）
         private Dictionary<Pawn, Pawn> animalOwners = new Dictionary<Pawn, Pawn>();
+        private List<Pawn> animalOwnerKeys;
+        private List<Pawn> animalOwnerValues;
 
         public StealSettlementComp(Map map) : base(map) { }
 
@@ -153,7 +155,7 @@ namespace StealMod.Components
 
             // Batch contents are saved in full, while bindings store references to both pawns.
             Scribe_Collections.Look(ref pendingBatches, "pendingBatches", LookMode.Deep);
-            Scribe_Collections.Look(ref animalOwners, "animalOwners", LookMode.Reference, LookMode.Reference);
+            Scribe_Collections.Look(ref animalOwners, "animalOwners", LookMode.Reference, LookMode.Reference, ref animalOwnerKeys, ref animalOwnerValues);
         }
 
         /// <summary>
