@@ -188,7 +188,8 @@ namespace StealMod.Tests
 
             thief.stats[StatDefOf.MeleeDodgeChance] = 1f;
             NextRolls(1);
-            Assert.False(StealthCheck.Roll(thief, target, out _));
+            Assert.False(StealthCheck.Roll(thief, target, out witness));
+            Assert.StartsWith("Eye", witness.LabelShort);
             thief.stats[StatDefOf.MeleeDodgeChance] = 0.05f;
             thief.story.traits.GainTrait(new Trait(TraitDef.Named("StealMod_GodThief")));
             NextRolls(3, 19);

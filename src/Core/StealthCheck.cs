@@ -144,17 +144,14 @@ namespace StealMod.Core
             }
 
             // 掷出1自动失败
-            if (roll <= 1)
-            {
-                return false;
-            }
+            bool naturalOne = roll <= 1;
 
             // 计算总检定结果 = 掷骰结果 + 熟练加值
             int totalResult = roll + proficiency;
 
             // The total must strictly exceed the DC. With DC 13, a roll of 9 plus proficiency 4
-            // totals 13 and fails.
-            bool success = totalResult > checkDC;
+            // totals 13 and fails. A natural 1 fails whatever the total and names a witness too.
+            bool success = !naturalOne && totalResult > checkDC;
 
             // 记录详细结果
             if (success)
