@@ -84,7 +84,9 @@ namespace Verse
 
         private static object ResolveReference(string loadId)
         {
-            object found = Current.Game?.CurrentMap?.spawnedThings.FirstOrDefault(t => t.GetUniqueLoadID() == loadId);
+            List<Thing> spawned = Current.Game?.CurrentMap?.spawnedThings ?? new List<Thing>();
+            object found = spawned.Concat(spawned.OfType<Pawn>().Where(p => p.inventory != null).SelectMany(p => p.inventory.innerContainer))
+                .FirstOrDefault(t => t.GetUniqueLoadID() == loadId);
             if (found == null) Log.Warning($"Could not resolve reference to {loadId}.");
             return found;
         }

@@ -129,6 +129,9 @@ namespace StealMod.Tests
             Assert.Equal("Lost my something", lost.LabelCap);
             Assert.Equal(thief, lost.otherPawn);
             Assert.True(Logged(StealLang.ItemLostNotice("Odo", "something")) || Logged("Message (NegativeEvent)"));
+            TickUntil(() => Open<Dialog_CaughtStealing>() != null, 300);
+            Assert.True(Find.WindowStack.Click(StealLang.BtnReturn));
+            Assert.Contains(silver, visitor.inventory.innerContainer);
         }
 
         [Fact]

@@ -27,6 +27,8 @@ namespace StealMod.Components
         /// Counts every registered theft, including repeats by the same thief.
         /// </summary>
         public int stealCount;
+        /// <summary>Every item taken in this batch, so the owner can ask for it back.</summary>
+        public List<Thing> stolenThings = new List<Thing>();
         /// <summary>
         /// Set once at the first theft; later thefts do not push it back.
         /// </summary>
@@ -39,6 +41,7 @@ namespace StealMod.Components
             Scribe_Collections.Look(ref thieves, "thieves", LookMode.Reference);
             Scribe_Values.Look(ref stealCount, "stealCount");
             Scribe_Values.Look(ref scheduledTick, "scheduledTick");
+            Scribe_Collections.Look(ref stolenThings, "stolenThings", LookMode.Reference);
         }
     }
 
@@ -90,7 +93,7 @@ namespace StealMod.Components
         /// 注册一次成功的隐蔽窃取，合并到批次中
         /// 同一 target 的多人窃取会合并为一个批次
         /// </summary>
-        public void RegisterSteal(Pawn thief, Pawn target)
+        public void RegisterSteal(Pawn thief, Pawn target, Thing thing = null)
         {
             if (target == null || target.Dead) return;
 
@@ -109,6 +112,7 @@ namespace StealMod.Components
             if (!batch.thieves.Contains(thief))
                 batch.thieves.Add(thief);
             batch.stealCount++;
+            if (thing != null) batch.stolenThings.Add(thing);
         }
 
         /// <summary>

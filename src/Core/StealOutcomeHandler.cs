@@ -173,7 +173,7 @@ namespace StealMod.Core
                 {
                     // Unnoticed thefts accumulate until the batch's scheduled tick, or until a
                     // later noticed or failed theft settles it early.
-                    compSuccess.RegisterSteal(thief, target);
+                    compSuccess.RegisterSteal(thief, target, takenThing);
                 }
             }, 5);
         }
@@ -261,8 +261,7 @@ namespace StealMod.Core
                 // The first registered thief is named in the memory. If the list is empty, this is
                 // null.
                 thought.otherPawn = batch.thieves.FirstOrDefault();
-                // Batches do not record which items were taken, so a generic single or multiple
-                // text is used.
+                // The memory names no item, so a generic single or multiple text is used.
                 thought.itemName = count > 1 ? StealLang.MultipleItems() : StealLang.SomeItem();
                 memoryPawn.needs.mood.thoughts.memories.TryGainMemory(thought);
             }
@@ -296,7 +295,7 @@ namespace StealMod.Core
             }
 
             // 5. 主人环顾查看小偷
-            StartLookAroundByOwner(owner, batch.thieves);
+            StartLookAroundByOwner(owner, batch.thieves, batch.stolenThings);
 
             // 6. 释放动物主人绑定
             if (comp != null)
@@ -309,9 +308,9 @@ namespace StealMod.Core
         /// <summary>
         /// Builds a single LookAround job covering every thief still alive on the owner's map. The
         /// first thief is target B and the rest are queued on B. For a humanlike target, the owner
-        /// is the victim.
+        /// is the victim. The stolen items are queued on A, so a thief who is caught can be asked for one.
         /// </summary>
-        private static void StartLookAroundByOwner(Pawn owner, List<Pawn> thieves)
+        private static void StartLookAroundByOwner(Pawn owner, List<Pawn> thieves, List<Thing> stolenThings)
         {
             if (owner == null || owner.Dead) return;
             // Thieves killed or gone from the map since the theft are dropped. If none remain, no
@@ -326,6 +325,8 @@ namespace StealMod.Core
             {
                 lookJob.AddQueuedTarget(TargetIndex.B, validThieves[i]);
             }
+            foreach (Thing stolen in stolenThings)
+                lookJob.AddQueuedTarget(TargetIndex.A, stolen);
             owner.jobs.StartJob(lookJob, JobCondition.InterruptOptional, null, false, true);
         }
 

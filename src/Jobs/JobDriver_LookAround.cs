@@ -8,6 +8,7 @@
 using StealMod.Core;
 using RimWorld;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Verse;
 using Verse.AI;
@@ -61,7 +62,10 @@ namespace StealMod.Jobs
                                     StealLang.LookAroundSpotThief(pawn.LabelShort, p.LabelShort),
                                     Color.red);
 
-                                Job catchJob = JobMaker.MakeJob(StealJobDefOf.Steal_CatchThief, p);
+                                // The chase carries the first stolen item this suspect still holds.
+                                Thing stolen = job.GetTargetQueue(TargetIndex.A).Select(q => q.Thing)
+                                    .FirstOrDefault(t => p.inventory != null && p.inventory.innerContainer.Contains(t));
+                                Job catchJob = JobMaker.MakeJob(StealJobDefOf.Steal_CatchThief, p, stolen);
                                 // StartJob with InterruptForced ends this watch job. The return
                                 // stops the remaining suspects being checked this tick.
                                 pawn.jobs.StartJob(catchJob, JobCondition.InterruptForced, null, false, true, null);
