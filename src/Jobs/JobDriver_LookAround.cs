@@ -19,6 +19,7 @@ namespace StealMod.Jobs
     {
         private const int DURATION = 1200;
         private const int CHECK_INTERVAL = 30;
+        private bool thiefSpotted;
 
         public override bool TryMakePreToilReservations(bool errorOnFailed)
         {
@@ -65,6 +66,7 @@ namespace StealMod.Jobs
                                 // The chase carries the first stolen item this suspect still holds.
                                 Thing stolen = job.GetTargetQueue(TargetIndex.A).Select(q => q.Thing)
                                     .FirstOrDefault(t => p.inventory != null && p.inventory.innerContainer.Contains(t));
+                                thiefSpotted = true;
                                 Job catchJob = JobMaker.MakeJob(StealJobDefOf.Steal_CatchThief, p, stolen);
                                 // StartJob with InterruptForced ends this watch job. The return
                                 // stops the remaining suspects being checked this tick.
@@ -78,7 +80,7 @@ namespace StealMod.Jobs
             };
             wait.AddFinishAction(delegate
             {
-                if (pawn.Spawned && !pawn.Dead)
+                if (!thiefSpotted && pawn.Spawned && !pawn.Dead)
                 {
                     MoteMaker.ThrowText(pawn.DrawPos, pawn.Map,
                         StealLang.LookAroundEnd(), Color.gray);

@@ -263,7 +263,7 @@ namespace StealMod.UI
             {
                 if (thief.inventory.innerContainer.Contains(stolenThing))
                     thief.inventory.innerContainer.Remove(stolenThing);
-                if (witness.inventory != null && !witness.inventory.innerContainer.TryAdd(stolenThing, true))
+                if (witness.inventory == null || !witness.inventory.innerContainer.TryAdd(stolenThing, true))
                     GenPlace.TryPlaceThing(stolenThing, witness.Position, witness.Map, ThingPlaceMode.Near);
             }
             // Returning involves no roll and no goodwill change.
