@@ -151,20 +151,19 @@ namespace Verse
 
         public static void Look<K, V>(ref Dictionary<K, V> dict, string label, LookMode keyLookMode, LookMode valueLookMode)
         {
-            List<K> keys = null;
-            List<V> values = null;
-            Look(ref dict, label, keyLookMode, valueLookMode, ref keys, ref values, false);
+            Look(ref dict, label, keyLookMode, valueLookMode, false);
         }
 
-        /// <summary>As in the game, keys or values saved by reference load only through working lists.</summary>
+        /// <summary>As in the game, keys or values saved by reference load only through working lists; here
+        /// they only mark that the caller gave them, as references resolve at once.</summary>
         public static void Look<K, V>(ref Dictionary<K, V> dict, string label, LookMode keyLookMode, LookMode valueLookMode,
             ref List<K> keysWorkingList, ref List<V> valuesWorkingList)
         {
-            Look(ref dict, label, keyLookMode, valueLookMode, ref keysWorkingList, ref valuesWorkingList, true);
+            Look(ref dict, label, keyLookMode, valueLookMode, true);
         }
 
         private static void Look<K, V>(ref Dictionary<K, V> dict, string label, LookMode keyLookMode, LookMode valueLookMode,
-            ref List<K> keysWorkingList, ref List<V> valuesWorkingList, bool hasWorkingLists)
+            bool hasWorkingLists)
         {
             if (Scribe.mode == LoadSaveMode.Saving && dict != null)
             {
@@ -187,16 +186,11 @@ namespace Verse
                     Log.Error($"Cannot load dictionary {label} with references without working lists.");
                     return;
                 }
-                keysWorkingList = new List<K>();
-                valuesWorkingList = new List<V>();
                 foreach (XElement li in el?.Elements("li") ?? Enumerable.Empty<XElement>())
                 {
                     object key = Scribe.ReadItem(li.Element("key"), typeof(K), keyLookMode);
                     object value = Scribe.ReadItem(li.Element("value"), typeof(V), valueLookMode);
-                    if (key == null || value == null) continue;
-                    keysWorkingList.Add((K)key);
-                    valuesWorkingList.Add((V)value);
-                    dict[(K)key] = (V)value;
+                    if (key != null && value != null) dict[(K)key] = (V)value;
                 }
             }
         }
