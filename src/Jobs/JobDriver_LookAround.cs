@@ -50,14 +50,14 @@ namespace StealMod.Jobs
                             targets.Add(queuedPawn);
                     }
 
-                    // This holds the squared range, compared against the squared distance so no
-                    // square root is needed: 13 cells gives 169.
-                    float radius = 13f * 13f;
+                    // The squared range is compared against the squared distance so no square
+                    // root is needed: 13 cells gives 169.
+                    float radiusSquared = 13f * 13f;
                     foreach (Pawn p in targets)
                     {
                         if (p != null && !p.Dead && p.Map == pawn.Map)
                         {
-                            if ((p.Position - pawn.Position).LengthHorizontalSquared <= radius)
+                            if ((p.Position - pawn.Position).LengthHorizontalSquared <= radiusSquared)
                             {
                                 MoteMaker.ThrowText(pawn.DrawPos, pawn.Map,
                                     StealLang.LookAroundSpotThief(pawn.LabelShort, p.LabelShort),
