@@ -26,11 +26,11 @@ namespace StealMod.Core
         {
             get
             {
-                string label = this.CurStage.label;
+                string label = CurStage.label;
                 // Without itemName, the stage label is shown as written, with any {0} left in
                 // place.
                 if (!itemName.NullOrEmpty())
-                    return (string.Format(label, itemName)).CapitalizeFirst();
+                    return string.Format(label, itemName).CapitalizeFirst();
                 return label.CapitalizeFirst();
             }
         }

@@ -35,8 +35,7 @@ namespace StealMod.Jobs
             {
                 if (TargetPawn != null && TargetPawn.Spawned && !TargetPawn.Dead)
                 {
-                    Window_StealItemList window = new Window_StealItemList(pawn, TargetPawn);
-                    Find.WindowStack.Add(window);
+                    Find.WindowStack.Add(new Window_StealItemList(pawn, TargetPawn));
                 }
             });
         }

@@ -28,8 +28,7 @@ namespace StealMod.Patches
 
         public static bool Prepare()
         {
-            var target = TargetMethod();
-            if (target == null)
+            if (TargetMethod() == null)
             {
                 Log.Warning("[StealMod] FloatMenuMakerMap.GetOptions not found, skipping patch.");
                 return false;
@@ -152,8 +151,7 @@ namespace StealMod.Patches
                 thief.jobs.TryTakeOrderedJob(job, JobTag.NoTag);
             };
 
-            var option = new FloatMenuOption(label, action, MenuOptionPriority.GoHere, null, target, 0f, null, null, true, 0);
-            result.Add(option);
+            result.Add(new FloatMenuOption(label, action, MenuOptionPriority.GoHere, null, target, 0f, null, null, true, 0));
         }
     }
 }
